@@ -192,16 +192,16 @@ namespace ECMCommander.Scripting.JavaClient
                 m_objects[name] = value;
         }
 
-        internal static JsValue[] ToJsValues(params object[] values)
+        internal static JsValue[] ToJsValues(Engine engine, params object[] values)
         {
-            return (values ?? new object[0]).Select(ToJsValue).ToArray();
+            return (values ?? new object[0]).Select(value => ToJsValue(engine, value)).ToArray();
         }
 
         /// <summary>
         /// All .NET numbers become JS doubles. A long beyond 2^53 loses precision, for example
-        /// 9007199254740993 becomes 9007199254740992.
+        /// 9007199254740993 becomes 9007199254740992. Other objects are wrapped for the given engine.
         /// </summary>
-        internal static JsValue ToJsValue(object value)
+        internal static JsValue ToJsValue(Engine engine, object value)
         {
             if (value == null)
                 return JsValue.Null;
@@ -232,7 +232,7 @@ namespace ECMCommander.Scripting.JavaClient
             if (value is decimal)
                 return new JsValue((double)(decimal)value);
 
-            return JsValue.FromObject((Engine)null, value);
+            return JsValue.FromObject(engine, value);
         }
 
         private void PopulateGlobals(JintEngine engine)
@@ -325,7 +325,7 @@ var EActionType = (typeof EActionType !== 'undefined') ? EActionType : {
   DIALOG: 'DIALOG',
   CUSTOMMESSAGE: 'CUSTOMMESSAGE'
 };
-var ixConnectAdmin = (typeof ixConnectAdmin !== 'undefined') ? ixConnectAdmin : ixConnect;
+var ixConnectAdmin = (typeof ixConnectAdmin !== 'undefined') ? ixConnectAdmin : (typeof ixConnect !== 'undefined') ? ixConnect : undefined;
 var java = (typeof java !== 'undefined') ? java : {
   lang: {
     System: {
@@ -450,7 +450,7 @@ var java = (typeof java !== 'undefined') ? java : {
                         button.tooltip = tooltipFunction.InvokeAsString();
                     // With no name function, or an empty name, the title falls back to "Button"
                     // plus the id, for example "Button7".
-                    if (string.IsNullOrEmpty(button.title))
+                    if (nameFunction == null || string.IsNullOrEmpty(button.title))
                         button.title = "Button" + buttonId;
                     button.setIcon("ScriptButton" + buttonId);
                 }
@@ -519,7 +519,7 @@ var java = (typeof java !== 'undefined') ? java : {
                 button.title = buttonName;
             if (!string.IsNullOrEmpty(buttonTooltip))
                 button.tooltip = buttonTooltip;
-            if (string.IsNullOrEmpty(button.title))
+            if (string.IsNullOrEmpty(buttonName))
                 button.title = "Button" + buttonId;
             button.setIcon("ScriptButton" + buttonId);
 

@@ -7,8 +7,8 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
     public class VirtualObject : DynamicObject
     {
         /// <summary>
-        /// Internally members are stored in a dictionary so they can be reached
-        /// from C# code as well as from inside Jint (via the DynamicObject binder).
+        /// Internally members are stored in a dictionary so they can be reached from C# code (via
+        /// the DynamicObject binder) as well as from inside Jint (via the string indexer).
         /// </summary>
         private readonly Dictionary<string, object> m_members = new Dictionary<string, object>(StringComparer.CurrentCultureIgnoreCase);
 
@@ -55,6 +55,16 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
         {
             m_members[binder.Name] = value;
             return true;
+        }
+
+        /// <summary>
+        /// Jint reads and writes a member by name through this indexer, so scripts can write
+        /// Packages.de.elo as property access.
+        /// </summary>
+        public object this[string name]
+        {
+            get { return get(name); }
+            set { put(name, value); }
         }
 
         /// <summary>Returns the member with the given name, or null when there is none.</summary>

@@ -73,7 +73,7 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
             {
                 // An exception thrown by a listener is not caught here and stops the remaining
                 // listeners.
-                JsValue result = callback.Invoke(JintRuntime.ToJsValues(args));
+                JsValue result = callback.Invoke(JintRuntime.ToJsValues(callback.AsObject().Engine, args));
                 if (result != null && !result.IsUndefined())
                     results.Add(result.ToObject());
             }

@@ -75,7 +75,8 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
                 button.Visible = true;
             }
 
-            RibbonScriptButton wrapper = new RibbonScriptButton(
+            // A button that a script asked for before keeps its wrapper, and with it its callback.
+            RibbonScriptButton wrapper = button?.Tag as RibbonScriptButton ?? new RibbonScriptButton(
                 buttonId,
                 bandId,
                 tabId,
@@ -84,11 +85,11 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
 
             // Tag links the control back to the wrapper; the click handler runs whatever callback
             // is set later through setCallback.
-            if (button != null)
+            if (button != null && button.Tag != wrapper)
             {
                 button.Tag = wrapper;
-                // Hooked only when the button is new; reusing an existing one does not hook it
-                // again.
+                // Hooked only when the button gets its wrapper; a button asked for again is not
+                // hooked again.
                 button.HookButtonClicked((_, __) => wrapper.execute());
             }
 

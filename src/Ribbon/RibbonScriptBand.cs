@@ -22,6 +22,16 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
 
         public string TabId { get; }
 
+        /// <summary>
+        /// Stands before Title: Jint 2.10.4 takes the first property whose name matches but for
+        /// the case of its first letter, so a script's "title" reaches setTitle.
+        /// </summary>
+        public string title
+        {
+            get => getTitle();
+            set => setTitle(value);
+        }
+
         public string Title { get; private set; }
 
         public string getId() { return Id; }
@@ -43,11 +53,5 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
         public string id => getId();
 
         public string tabId => getTabId();
-
-        public string title
-        {
-            get => getTitle();
-            set => setTitle(value);
-        }
     }
 }

@@ -96,7 +96,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
             }
         }
 
-        public void setCallback(object func, object scope)
+        public void setCallback(JsValue func, object scope)
         {
             m_callbackFunction = func;
             m_scope = scope;
@@ -108,7 +108,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
         /// Shares m_scope with setCallback, so the later call decides the this-object for both
         /// callbacks.
         /// </summary>
-        public void setEnabledCallback(object func, object scope)
+        public void setEnabledCallback(JsValue func, object scope)
         {
             m_enabledCallback = func;
             m_scope = scope;

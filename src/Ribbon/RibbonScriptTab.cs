@@ -25,6 +25,16 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
 
         public string Id { get; }
 
+        /// <summary>
+        /// Stands before Title: Jint 2.10.4 takes the first property whose name matches but for
+        /// the case of its first letter, so a script's "title" reaches setTitle.
+        /// </summary>
+        public string title
+        {
+            get => getTitle();
+            set => setTitle(value);
+        }
+
         public string Title { get; private set; }
 
         public string getId() { return Id; }
@@ -41,7 +51,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
         /// <summary>
         /// The callback is kept for isVisible; nothing here shows or hides the tab.
         /// </summary>
-        public void setVisibleCallback(object callback, object thisObj)
+        public void setVisibleCallback(JsValue callback, object thisObj)
         {
             m_visibleCallback = callback;
             m_scope = thisObj;
@@ -73,11 +83,5 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
         }
 
         public string id => getId();
-
-        public string title
-        {
-            get => getTitle();
-            set => setTitle(value);
-        }
     }
 }

@@ -3,7 +3,7 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
     /// <summary>
     /// Kept empty so scripts can reference it.
     /// </summary>
-    public class MyObsalinAdapter
+    public class MyEloAdapter
     {
     }
 }
