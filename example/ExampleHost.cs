@@ -54,14 +54,20 @@ namespace ECMCommander.Scripting.JavaClient.Example
             return null;
         }
 
-        /// <summary>Clicks the ribbon button with that id; false when there is none.</summary>
-        public bool Click(string buttonId)
+        /// <summary>The ribbon button with that id, or null when there is none.</summary>
+        public HostRibbonButton Button(string buttonId)
         {
-            HostRibbonButton button = m_ribbon.Tabs
+            return m_ribbon.Tabs
                 .SelectMany(t => t.Groups)
                 .SelectMany(g => g.Buttons)
                 .OfType<HostRibbonButton>()
                 .FirstOrDefault(b => b.Name == buttonId);
+        }
+
+        /// <summary>Clicks the ribbon button with that id; false when there is none.</summary>
+        public bool Click(string buttonId)
+        {
+            HostRibbonButton button = Button(buttonId);
             button?.Click();
             return button != null;
         }

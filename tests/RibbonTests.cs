@@ -9,11 +9,6 @@ namespace ECMCommander.Scripting.JavaClient.Tests
 {
     public class RibbonTests
     {
-        private static IRibbonButton Button(ExampleHost host, string id)
-        {
-            return host.Ribbon.Tabs.SelectMany(t => t.Groups).SelectMany(g => g.Buttons).Single(b => b.Name == id);
-        }
-
         [Fact]
         public void ScriptsBuildTheRibbonAndAClickRunsTheCallbackOnce()
         {
@@ -40,8 +35,8 @@ function check() {
             Assert.True(host.Click("count"));
             Assert.Equal("Tools,Edit,edit,Counts,tools,Tools,1,1,2,false,true,false,1", runtime.CallFunction("check"));
             IRibbonTab tab = host.Ribbon.Tabs.Single();
-            Assert.Equal("Tools/Edit/Count", tab.Caption + "/" + tab.Groups.Single().Caption + "/" + Button(host, "count").Caption);
-            Assert.False(Button(host, "hidden").Visible);
+            Assert.Equal("Tools/Edit/Count", tab.Caption + "/" + tab.Groups.Single().Caption + "/" + host.Button("count").Caption);
+            Assert.False(host.Button("hidden").Visible);
         }
 
         [Fact]
@@ -68,9 +63,9 @@ function check() { return [clicks, ribbon.getButton('svg').isEnabled(), ribbon.g
 
             host.Click("again");
             Assert.Equal("10,false,false", runtime.CallFunction("check"));
-            Assert.Equal("Again", Button(host, "again").Caption);
-            Assert.NotNull(Button(host, "again").SmallImage);
-            Assert.Null(Button(host, "svg").SmallImage);
+            Assert.Equal("Again", host.Button("again").Caption);
+            Assert.NotNull(host.Button("again").SmallImage);
+            Assert.Null(host.Button("svg").SmallImage);
         }
 
         [Fact]
@@ -93,7 +88,7 @@ function check() { return clicks7; }",
             Assert.Equal(1.0, runtime.CallFunction("check"));
             Assert.Equal(new[] { "tools/misc/7/Seven/Tip", "archive/export/9/Button9/" },
                 host.Ribbon.Tabs.SelectMany(t => t.Groups.SelectMany(g => g.Buttons.Select(b => t.Name + "/" + g.Name + "/" + b.Name + "/" + b.Caption + "/" + b.Tooltip))));
-            Assert.Equal(5, ((RibbonScriptButton)Button(host, "7").Tag).priority);
+            Assert.Equal(5, ((RibbonScriptButton)host.Button("7").Tag).priority);
             Assert.DoesNotContain(host.Ribbon.Tabs.SelectMany(t => t.Groups), g => g.Name == "broken");
         }
     }
