@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using ECMCommander.Interfaces;
+using Jint.Runtime;
 using log4net.Config;
 
 namespace ECMCommander.Scripting.JavaClient.Example
@@ -35,19 +36,29 @@ namespace ECMCommander.Scripting.JavaClient.Example
                 string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 string command = words.Length > 0 ? words[0] : string.Empty;
                 string rest = line.Trim().Substring(command.Length).Trim();
-                if (command == "ribbon")
-                    PrintRibbon(host.Ribbon);
-                else if (command == "click" && words.Length == 2)
-                    Console.WriteLine(host.Click(words[1]) ? "clicked " + words[1] : "no button " + words[1]);
-                else if (command == "run" && rest.Length > 0)
-                    Console.WriteLine(runtime.RunScript(rest));
-                else if (command == "event" && words.Length >= 2)
-                    Console.WriteLine(runtime.FireEvent(words[1], words.Skip(2).ToArray<object>()) ?? "null");
-                else if (command == "cookies")
-                    foreach (var cookie in runtime.Cookies)
-                        Console.WriteLine(cookie.Key + "=" + cookie.Value);
-                else
-                    Console.WriteLine(USAGE);
+                try
+                {
+                    if (command == "ribbon")
+                        PrintRibbon(host.Ribbon);
+                    else if (command == "click" && words.Length == 2)
+                        Console.WriteLine(host.Click(words[1]) ? "clicked " + words[1] : "no button " + words[1]);
+                    else if (command == "run" && rest.Length > 0)
+                        Console.WriteLine(runtime.RunScript(rest));
+                    else if (command == "event" && words.Length >= 2)
+                        Console.WriteLine(runtime.FireEvent(words[1], words.Skip(2).ToArray<object>()) ?? "null");
+                    else if (command == "cookies")
+                        foreach (var cookie in runtime.Cookies)
+                            Console.WriteLine(cookie.Key + "=" + cookie.Value);
+                    else
+                        Console.WriteLine(USAGE);
+                }
+                catch (Exception ex)
+                {
+                    // The host keeps running after a script's error; so does the example. A thrown
+                    // script value leaves Message empty, so its text is printed instead.
+                    string message = (ex as JavaScriptException)?.Error.ToString() ?? ex.Message;
+                    Console.WriteLine("script error: " + message.Replace(Environment.NewLine, " "));
+                }
             }
 
             return 0;

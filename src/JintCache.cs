@@ -213,6 +213,9 @@ namespace ECMCommander.Scripting.JavaClient
 
                     string key = line.Substring(0, separator).Trim();
                     string value = line.Substring(separator + 1).Trim();
+                    // After a whitespace separator one '=' or ':' is skipped too, as in "key = value".
+                    if (char.IsWhiteSpace(line[separator]) && (value.StartsWith("=") || value.StartsWith(":")))
+                        value = value.Substring(1).Trim();
                     result[UnescapeProperty(key)] = UnescapeProperty(value);
                 }
             }

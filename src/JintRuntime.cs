@@ -443,7 +443,7 @@ var java = (typeof java !== 'undefined') ? java : {
                     if (parts.Length >= 4)
                         button.priority = Convert.ToInt32(parts[3]);
                     if (callbackFunction != null)
-                        button.setCallback(function.Engine.Engine.GetValue(callbackFunction.FunctionName), button);
+                        button.setCallback(function.Engine.Engine.GetValue(callbackFunction.FunctionName), JsValue.FromObject(function.Engine.Engine, button));
                     if (nameFunction != null)
                         button.title = nameFunction.InvokeAsString();
                     if (tooltipFunction != null)
@@ -511,7 +511,7 @@ var java = (typeof java !== 'undefined') ? java : {
             JintFunction tooltipFunction = engine.GetFunction("getScriptButton" + buttonId + "Tooltip");
 
             if (callbackFunction != null)
-                button.setCallback(engine.Engine.GetValue(callbackFunction.FunctionName), button);
+                button.setCallback(engine.Engine.GetValue(callbackFunction.FunctionName), JsValue.FromObject(engine.Engine, button));
 
             string buttonName = SafeInvokeString(nameFunction);
             string buttonTooltip = SafeInvokeString(tooltipFunction);

@@ -21,6 +21,7 @@ namespace ECMCommander.Scripting.JavaClient.Tests
     var map = new java.util.concurrent.ConcurrentHashMap();
     map.put('k', 2);
     java.lang.Runtime.getRuntime().exec(['touch', marker]);
+    java.lang.Runtime.getRuntime().exec('touch ' + marker + '.line');
     var constants = Packages.de.elo.client.scripting.constants.CONSTANTS.DIALOG_ICON;
     return [new java.io.File(path).exists(), new java.io.File(path).lastModified() > 0, new java.io.File(path + '.no').lastModified(),
         java.lang.System.getProperty('sun.arch.data.model'), map.get('k'), map.get('none'), new java.lang.String('abc').length(), '' + new java.lang.Float(1.5),
@@ -39,9 +40,9 @@ function wrapper() { return ixWrapper; }");
             Assert.Same(host.IxConnection, runtime.CallFunction("connection"));
             Assert.Same(host.ClientInfo, runtime.CallFunction("info"));
             Assert.Same(host.IxWrapper, runtime.CallFunction("wrapper"));
-            for (int i = 0; i < 100 && !File.Exists(marker); i++)
+            for (int i = 0; i < 100 && !(File.Exists(marker) && File.Exists(marker + ".line")); i++)
                 Thread.Sleep(50);
-            Assert.True(File.Exists(marker));
+            Assert.True(File.Exists(marker) && File.Exists(marker + ".line"));
         }
 
         [Fact]

@@ -46,16 +46,17 @@ function check() {
             string dir = TestScripts.Folder(
                 "vector.svg", "<svg/>",
                 "a.js", @"var clicks = 0;
+var mod = { step: 10, add: function () { clicks += this.step; }, enabled: function () { return !this.step; } };
 function eloExpandRibbon() {
     var button = ribbon.addButton('t', 'b', 'again');
     button.setCallback(function () { clicks++; }, this);
     button.setIcon('icon');
-    ribbon.addButton('t', 'b', 'again').setCallback(function () { clicks += 10; }, this);
+    ribbon.addButton('t', 'b', 'again').setCallback(mod.add, mod);
     ribbon.addButton('t', 'b', 'again').title = 'Again';
     var svg = ribbon.addButton('t', 'b', 'svg');
     svg.setIcon('vector');
-    svg.setEnabledCallback(function () { return false; }, this);
-    ribbon.getTab('t').setVisibleCallback(function () { return false; }, this);
+    svg.setEnabledCallback(mod.enabled, mod);
+    ribbon.getTab('t').setVisibleCallback(function () { return this.getId() !== 't'; }, ribbon.getTab('t'));
 }
 function check() { return [clicks, ribbon.getButton('svg').isEnabled(), ribbon.getTab('t').isVisible()].join(); }");
             TestScripts.WritePng(Path.Combine(dir, "icon.png"));
@@ -73,19 +74,20 @@ function check() { return [clicks, ribbon.getButton('svg').isEnabled(), ribbon.g
         {
             var host = new ExampleHost();
             JintRuntime runtime = TestScripts.Start(host,
-                "legacy.js", @"var clicks7 = 0;
+                "legacy.js", @"var clicks = '';
 function getExtraTabs() { return '1,tools,Tools;bad'; }
 function getExtraBands() { return 'tools,1,misc;tools'; }
 function getScriptButtonPositions() { return '7,tools,misc,5;8,archive'; }
-function eloScriptButton7Start() { clicks7++; }
+function eloScriptButton7Start() { clicks += this.getId(); }
 function getScriptButton7Name() { return 'Seven'; }
 function getScriptButton7Tooltip() { return 'Tip'; }
-function eloScriptButton9Start() { }
-function check() { return clicks7; }",
+function eloScriptButton9Start() { clicks += this.getId(); }
+function check() { return clicks; }",
                 "faulty.js", "function getExtraBands() { return 'tools,x,broken'; }");
 
             host.Click("7");
-            Assert.Equal(1.0, runtime.CallFunction("check"));
+            host.Click("9");
+            Assert.Equal("79", runtime.CallFunction("check"));
             Assert.Equal(new[] { "tools/misc/7/Seven/Tip", "archive/export/9/Button9/" },
                 host.Ribbon.Tabs.SelectMany(t => t.Groups.SelectMany(g => g.Buttons.Select(b => t.Name + "/" + g.Name + "/" + b.Name + "/" + b.Caption + "/" + b.Tooltip))));
             Assert.Equal(5, ((RibbonScriptButton)host.Button("7").Tag).priority);

@@ -31,12 +31,12 @@ namespace ECMCommander.Scripting.JavaClient.Tests
         {
             var cache = new JintCache();
             cache.AddTextResource("a.properties",
-                "# comment\n! comment too\neq=1\ncolon: 2\nspace 3\nlong=first\\\nsecond\ntab=x\\ty\nuni=\\u0041B\nesc\\=key=v\n=empty\ntwice=old");
+                "# comment\n! comment too\neq=1\ncolon: 2\nspace 3\nspaced = 4\nlong=first\\\nsecond\ntab=x\\ty\nuni=\\u0041B\nesc\\=key=v\n=empty\ntwice=old");
             cache.AddTextResource("b.properties", "twice=new");
 
-            Assert.Equal(new[] { "1", "2", "3", "firstsecond", "x\ty", "AB", "v", "new" },
-                new[] { "eq", "colon", "space", "long", "tab", "uni", "esc=key", "twice" }.Select(cache.Translate));
-            Assert.Equal(8, cache.Translations.Count);
+            Assert.Equal(new[] { "1", "2", "3", "4", "firstsecond", "x\ty", "AB", "v", "new" },
+                new[] { "eq", "colon", "space", "spaced", "long", "tab", "uni", "esc=key", "twice" }.Select(cache.Translate));
+            Assert.Equal(9, cache.Translations.Count);
             Assert.Equal("unknown", cache.Translate("unknown"));
         }
 

@@ -9,11 +9,9 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
     {
         public void exec(object command)
         {
+            // A command line is split at whitespace into the program and its arguments.
             if (command is string execString)
-            {
-                Process.Start(execString);
-                return;
-            }
+                command = execString.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 
             // The first element is the program; the rest are joined as quoted arguments.
             if (command is object[] parts && parts.Length > 0)

@@ -90,13 +90,13 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
             if (m_callbackFunction is JsValue js)
             {
                 if (m_scope is JsValue scope)
-                    js.Invoke(scope);
+                    js.Invoke(scope, new JsValue[0]);
                 else
                     js.Invoke();
             }
         }
 
-        public void setCallback(JsValue func, object scope)
+        public void setCallback(JsValue func, JsValue scope)
         {
             m_callbackFunction = func;
             m_scope = scope;
@@ -108,7 +108,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
         /// Shares m_scope with setCallback, so the later call decides the this-object for both
         /// callbacks.
         /// </summary>
-        public void setEnabledCallback(JsValue func, object scope)
+        public void setEnabledCallback(JsValue func, JsValue scope)
         {
             m_enabledCallback = func;
             m_scope = scope;
@@ -166,7 +166,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
             if (m_enabledCallback is JsValue js)
             {
                 JsValue result = m_scope is JsValue scope
-                    ? js.Invoke(scope)
+                    ? js.Invoke(scope, new JsValue[0])
                     : js.Invoke();
                 // A non-boolean result counts as enabled, so a callback returning nothing keeps
                 // the button enabled.

@@ -51,7 +51,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
         /// <summary>
         /// The callback is kept for isVisible; nothing here shows or hides the tab.
         /// </summary>
-        public void setVisibleCallback(JsValue callback, object thisObj)
+        public void setVisibleCallback(JsValue callback, JsValue thisObj)
         {
             m_visibleCallback = callback;
             m_scope = thisObj;
@@ -66,7 +66,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
             if (m_visibleCallback is JsValue js)
             {
                 JsValue result = m_scope is JsValue scope
-                    ? js.Invoke(scope)
+                    ? js.Invoke(scope, new JsValue[0])
                     : js.Invoke();
                 return result.IsBoolean() ? result.AsBoolean() : true;
             }
