@@ -1,5 +1,6 @@
 using ECMCommander.Interfaces;
 using Jint.Native;
+using Jint.Runtime;
 using System.Drawing;
 
 namespace ECMCommander.Scripting.JavaClient.Ribbon
@@ -90,7 +91,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
             if (m_callbackFunction is JsValue js)
             {
                 if (m_scope is JsValue scope)
-                    js.Invoke(scope, new JsValue[0]);
+                    js.Invoke(scope, Arguments.Empty);
                 else
                     js.Invoke();
             }
@@ -166,7 +167,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
             if (m_enabledCallback is JsValue js)
             {
                 JsValue result = m_scope is JsValue scope
-                    ? js.Invoke(scope, new JsValue[0])
+                    ? js.Invoke(scope, Arguments.Empty)
                     : js.Invoke();
                 // A non-boolean result counts as enabled, so a callback returning nothing keeps
                 // the button enabled.

@@ -1,5 +1,6 @@
 using ECMCommander.Interfaces;
 using Jint.Native;
+using Jint.Runtime;
 
 namespace ECMCommander.Scripting.JavaClient.Ribbon
 {
@@ -66,7 +67,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
             if (m_visibleCallback is JsValue js)
             {
                 JsValue result = m_scope is JsValue scope
-                    ? js.Invoke(scope, new JsValue[0])
+                    ? js.Invoke(scope, Arguments.Empty)
                     : js.Invoke();
                 return result.IsBoolean() ? result.AsBoolean() : true;
             }
