@@ -68,8 +68,9 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
                 return results.ToArray();
 
             // Listeners run in registration order; undefined results are dropped, so the array can
-            // be shorter than the listener count.
-            foreach (JsValue callback in list)
+            // be shorter than the listener count. A listener added while the event runs waits for
+            // the next one.
+            foreach (JsValue callback in list.ToArray())
             {
                 // An exception thrown by a listener is not caught here and stops the remaining
                 // listeners.
@@ -153,8 +154,10 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
                         item += " - " + descriptions[i];
                     list.Items.Add(item);
                 }
-                // The first option is preselected, so OK without a choice returns 1.
-                list.SelectedIndex = 0;
+                // The default option is one-based like the result; with none in range the first
+                // option is preselected, so OK without a choice returns 1.
+                int defaultIndex;
+                list.SelectedIndex = defaultOptions != null && int.TryParse(defaultOptions.ToString(), out defaultIndex) && defaultIndex >= 1 && defaultIndex <= names.Length ? defaultIndex - 1 : 0;
 
                 ok.Text = "OK";
                 ok.Width = 90;
