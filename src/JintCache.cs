@@ -14,7 +14,7 @@ namespace ECMCommander.Scripting.JavaClient
     public class JintCache
     {
         private readonly List<JintFile> m_libFiles = new List<JintFile>();
-        private readonly List<JintFile> m_scriptCodes = new List<JintFile>();
+        private readonly List<JintFile> m_scriptFiles = new List<JintFile>();
         private readonly List<string> m_unresolvedJava = new List<string>();
         private readonly Dictionary<string, string> m_assets = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string> m_textResources = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -22,7 +22,7 @@ namespace ECMCommander.Scripting.JavaClient
 
         public List<JintFile> Codes
         {
-            get { return m_scriptCodes; }
+            get { return m_scriptFiles; }
         }
 
         public List<JintFile> LibFiles
@@ -140,12 +140,12 @@ namespace ECMCommander.Scripting.JavaClient
             if (!string.IsNullOrEmpty(baseName) && m_assets.TryGetValue(baseName, out fullPath))
                 return fullPath;
 
-            string[] extensions = { name + ".png", name + ".bmp", name + ".svg", name + ".ico", baseName + ".png", baseName + ".bmp", baseName + ".svg", baseName + ".ico" };
-            return extensions.Where(i => !string.IsNullOrEmpty(i)).Select(i =>
+            string[] candidates = { name + ".png", name + ".bmp", name + ".svg", name + ".ico", baseName + ".png", baseName + ".bmp", baseName + ".svg", baseName + ".ico" };
+            return candidates.Where(candidate => !string.IsNullOrEmpty(candidate)).Select(candidate =>
             {
                 string candidatePath;
-                return m_assets.TryGetValue(i, out candidatePath) ? candidatePath : null;
-            }).FirstOrDefault(i => !string.IsNullOrEmpty(i));
+                return m_assets.TryGetValue(candidate, out candidatePath) ? candidatePath : null;
+            }).FirstOrDefault(path => !string.IsNullOrEmpty(path));
         }
 
         /// <summary>
