@@ -118,8 +118,8 @@ namespace ECMCommander.Scripting.JavaClient
 
             // Includes search only libraries, matching the name with or without ".js", ignoring
             // case.
-            JintFile include = m_cache.LibFiles.FirstOrDefault(i =>
-                candidates.Any(n => string.Compare(i.Name, n, true) == 0));
+            JintFile include = m_cache.LibFiles.FirstOrDefault(library =>
+                candidates.Any(candidate => string.Compare(library.Name, candidate, true) == 0));
 
             if (include == null || script.IncludedFiles.Contains(include.Name))
                 return;
@@ -153,8 +153,8 @@ namespace ECMCommander.Scripting.JavaClient
             // Requires search libraries before scripts and never match the requesting script
             // itself.
             return m_cache.LibFiles.Concat(m_cache.Codes)
-                .Where(i => !ReferenceEquals(i, currentScript))
-                .FirstOrDefault(i => candidates.Any(candidate => IsScriptNameMatch(i.Name, candidate)));
+                .Where(file => !ReferenceEquals(file, currentScript))
+                .FirstOrDefault(file => candidates.Any(candidate => IsScriptNameMatch(file.Name, candidate)));
         }
 
         private static string[] BuildRequiredCandidates(string requiredName)

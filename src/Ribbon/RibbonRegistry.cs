@@ -24,7 +24,7 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
 
         public void Register(RibbonScriptTab tab)
         {
-            if (tab != null && m_tabs.All(i => i.getId() != tab.getId()))
+            if (tab != null && m_tabs.All(registered => registered.getId() != tab.getId()))
                 m_tabs.Add(tab);
         }
 
@@ -32,13 +32,13 @@ namespace ECMCommander.Scripting.JavaClient.Ribbon
         {
             // Uniqueness uses the band id alone, so same-named bands on different tabs keep only
             // the first.
-            if (band != null && m_bands.All(i => i.getId() != band.getId()))
+            if (band != null && m_bands.All(registered => registered.getId() != band.getId()))
                 m_bands.Add(band);
         }
 
         public void Register(RibbonScriptButton button)
         {
-            if (button != null && m_buttons.All(i => i.getId() != button.getId()))
+            if (button != null && m_buttons.All(registered => registered.getId() != button.getId()))
                 m_buttons.Add(button);
         }
     }
