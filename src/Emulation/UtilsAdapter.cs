@@ -37,22 +37,22 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
         /// <summary>Translates an ELO bundle key. Resolution order: raw key, then qualified bundle.key.</summary>
         public string getText(object bundle, object key)
         {
-            string b = ToText(bundle);
-            string k = ToText(key);
+            string bundleName = ToText(bundle);
+            string keyName = ToText(key);
             // Without a cache the key itself is returned, or empty for a null key.
             if (m_cache == null)
-                return k ?? string.Empty;
+                return keyName ?? string.Empty;
 
             // The raw key is tried first; a result that differs from the key counts as a hit.
-            string hit = m_cache.Translate(k);
-            if (!string.Equals(hit, k, System.StringComparison.Ordinal))
+            string hit = m_cache.Translate(keyName);
+            if (!string.Equals(hit, keyName, System.StringComparison.Ordinal))
                 return hit;
 
             // Falls back to "bundle.key", e.g. "msg" in bundle "ui" is looked up as "ui.msg".
-            if (!string.IsNullOrEmpty(b) && !string.IsNullOrEmpty(k))
-                return m_cache.Translate(b + "." + k);
+            if (!string.IsNullOrEmpty(bundleName) && !string.IsNullOrEmpty(keyName))
+                return m_cache.Translate(bundleName + "." + keyName);
 
-            return k ?? string.Empty;
+            return keyName ?? string.Empty;
         }
 
         private static string ToText(object value)

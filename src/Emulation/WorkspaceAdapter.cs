@@ -198,9 +198,9 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
                 return new string[0];
 
             // A string array is returned as is, not copied.
-            string[] text = value as string[];
-            if (text != null)
-                return text;
+            string[] strings = value as string[];
+            if (strings != null)
+                return strings;
 
             IEnumerable<string> enumerable = value as IEnumerable<string>;
             if (enumerable != null)
