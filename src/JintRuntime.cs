@@ -218,13 +218,13 @@ namespace ECMCommander.Scripting.JavaClient
                 return new JsValue((bool)value);
 
             if (value is int)
-                return new JsValue((double)(int)value);
+                return new JsValue((int)value);
 
             if (value is long)
-                return new JsValue((double)(long)value);
+                return new JsValue((long)value);
 
             if (value is float)
-                return new JsValue((double)(float)value);
+                return new JsValue((float)value);
 
             if (value is double)
                 return new JsValue((double)value);
