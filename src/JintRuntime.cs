@@ -488,8 +488,8 @@ var java = (typeof java !== 'undefined') ? java : {
                     {
                         // Only the first position entry whose first field equals the id is used.
                         string[] position = positionsText.Split(';')
-                            .Select(i => i.Split(','))
-                            .FirstOrDefault(i => i.Length >= 3 && string.Equals(i[0], buttonId, StringComparison.OrdinalIgnoreCase));
+                            .Select(entry => entry.Split(','))
+                            .FirstOrDefault(fields => fields.Length >= 3 && string.Equals(fields[0], buttonId, StringComparison.OrdinalIgnoreCase));
                         if (position != null && position.Length >= 3)
                         {
                             tabId = position[1];
