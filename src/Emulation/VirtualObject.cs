@@ -44,14 +44,14 @@ namespace ECMCommander.Scripting.JavaClient.Emulation
             }
         }
 
-        public override bool TryGetMember(System.Dynamic.GetMemberBinder binder, out object result)
+        public override bool TryGetMember(GetMemberBinder binder, out object result)
         {
             // Returning false for an unknown name makes the dynamic binder report a missing member
             // instead of null.
             return m_members.TryGetValue(binder.Name, out result);
         }
 
-        public override bool TrySetMember(System.Dynamic.SetMemberBinder binder, object value)
+        public override bool TrySetMember(SetMemberBinder binder, object value)
         {
             m_members[binder.Name] = value;
             return true;
